@@ -161,8 +161,6 @@ public static class Player
 				Engine.Broadcast("OnApplicationFocus", true);
 			else if (words[0] == "wait")
 				Run(float.Parse(words[1], CultureInfo.InvariantCulture));
-			else
-				Console.WriteLine("commands: click PATH, hover PATH, focus, wait SECONDS");
 			Print(canvas, "");
 		}
 	}
